@@ -66,6 +66,9 @@ namespace Ixmeren3CXPlugin
         public void UnInit()
         {
             Loglog("UnInit");
+            callHandler.OnCallStatusChanged -= OnCallStatusChanged;
+            callHandler.OnMyPhoneStatusChanged -= OnMyPhoneStatusChanged;
+            s_deviceService.Uninitialize();
         }
 
         private bool IsRinging()
@@ -403,130 +406,133 @@ namespace Ixmeren3CXPlugin
             int value = transEventArgs.Value ? 1 : 0;
             Loglog(string.Format("ButtonInDataTranslated {0} {1}", btnid, value));
 
-            //Mute button
-            if (transEventArgs.ButtonId == HidInputDef.BTN_CS_MUTE)
-            { //only mute active call
-                // Mute acts only on the active call; with a held or ringing call alone the press
-                // is ignored.
-                CallInfo3CX activeCall = GetActiveCall();
-                if (activeCall != null)
-                {
-                    Loglog(string.Format("Mute Action {0}", activeCall.CallID));
-                    Mute(activeCall.CallID);
-                }
-                else
-                {
-                    Loglog("No active call ignore mute event");
-                }
-            }
-            //off/on hook, answer or end call
-            else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_OFF_HOOK)
+            lock (lockobj)
             {
-                if (value == 1)
-                {
-                    //takeover the ringing call
-                    List<CallInfo3CX> ringCallList = GetRingingCallSorted();
-                    // Off-hook answers the oldest ringing call first; with no calls at all it
-                    // opens the recent call list instead.
-                    if (ringCallList != null && ringCallList.Count() > 0)
+                //Mute button
+                if (transEventArgs.ButtonId == HidInputDef.BTN_CS_MUTE && value == 1)
+                { //only mute active call
+                    // Mute acts only on the active call; with a held or ringing call alone the press
+                    // is ignored.
+                    CallInfo3CX activeCall = GetActiveCall();
+                    if (activeCall != null)
                     {
-                        CallInfo3CX callinfo = ringCallList[0];
-                        Activate(callinfo.CallID);
-                    }
-                    //show the call list when idle
-                    else if (mapCallInfo.Count() == 0)
-                    {
-                        Show(Views.CallRecentList, 0);
-                    }
-                }
-                else if (value == 0)
-                {
-                    //end the active call
-                    if (GetRingingCallSorted().Count() > 0)
-                    {
-                        Loglog("Ignore offhook 0 end call req with ringcall");
-                        return;
-                    }
-
-                    List<CallInfo3CX> activecallInfoList = GetOffHookCallSorted();
-                    Loglog(string.Format("activeCalls count {0}", activecallInfoList.Count()));
-
-                    if (activecallInfoList.Count() > 0)
-                    {
-                        // Drops the oldest off-hook call, held or not, so a held call can end
-                        // before the one talking.
-                        DropCall(activecallInfoList[0].CallID);
-                    }
-                }
-            }
-            //cancel call
-            else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_NumberUp && value == 1)
-            {
-                //reject the ringing call, otherwise end the offhook call
-                List<CallInfo3CX> ringCallList = GetRingingCallSorted();
-                // A ringing call is rejected before any connected call is ended.
-                if (ringCallList.Count() > 0)
-                {
-                    CallInfo3CX callinfo = ringCallList[0];
-                    DropCall(callinfo.CallID);
-                }
-                else
-                {
-                    List<CallInfo3CX> activecallInfoList = GetOffHookCallSorted();
-
-                    if (activecallInfoList.Count() > 0)
-                    {
-                        DropCall(activecallInfoList[0].CallID);
-                    }
-                }
-            }
-            //hold
-            else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_HOLD)
-            {
-                //get the first ringing call
-                List<CallInfo3CX> ringCallList = GetRingingCallSorted();
-
-                // Hold first answers a ringing call, then holds the oldest active call, and with
-                // none active unholds the oldest call.
-                if (ringCallList.Count() > 0)
-                {
-                    //takeover the first ringing call first
-                    CallInfo3CX ringcallInfo = ringCallList[0];
-                    Activate(ringcallInfo.CallID);
-                }
-                else
-                {
-                    //get first active call, then toggle the hold
-                    List<CallInfo3CX> activecallInfoList = GetActiveCallSorted();
-                    if (activecallInfoList.Count() > 0)
-                    {
-                        Hold(activecallInfoList[0].CallID, true);
+                        Loglog(string.Format("Mute Action {0}", activeCall.CallID));
+                        Mute(activeCall.CallID);
                     }
                     else
                     {
-                        //get first unactive call then unhold it
-                        List<CallInfo3CX> allCallList = GetALLCallSorted();
-                        if (allCallList.Count() > 0)
+                        Loglog("No active call ignore mute event");
+                    }
+                }
+                //off/on hook, answer or end call
+                else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_OFF_HOOK)
+                {
+                    if (value == 1)
+                    {
+                        //takeover the ringing call
+                        List<CallInfo3CX> ringCallList = GetRingingCallSorted();
+                        // Off-hook answers the oldest ringing call first; with no calls at all it
+                        // opens the recent call list instead.
+                        if (ringCallList != null && ringCallList.Count() > 0)
                         {
-                            // The oldest call overall may not be held; the client then gets a
-                            // hold-off request for that call anyway.
-                            Hold(allCallList[0].CallID, false);
+                            CallInfo3CX callinfo = ringCallList[0];
+                            Activate(callinfo.CallID);
+                        }
+                        //show the call list when idle
+                        else if (mapCallInfo.Count() == 0)
+                        {
+                            Show(Views.CallRecentList, 0);
+                        }
+                    }
+                    else if (value == 0)
+                    {
+                        //end the active call
+                        if (GetRingingCallSorted().Count() > 0)
+                        {
+                            Loglog("Ignore offhook 0 end call req with ringcall");
+                            return;
+                        }
+
+                        List<CallInfo3CX> activecallInfoList = GetOffHookCallSorted();
+                        Loglog(string.Format("activeCalls count {0}", activecallInfoList.Count()));
+
+                        if (activecallInfoList.Count() > 0)
+                        {
+                            // Drops the oldest off-hook call, held or not, so a held call can end
+                            // before the one talking.
+                            DropCall(activecallInfoList[0].CallID);
                         }
                     }
                 }
-            }
-            //redial
-            else if (HidInputDef.BTN_CS_REDIAL == transEventArgs.ButtonId && value == 1)
-            {
-                // Redial needs an earlier outgoing dial in this session; until then the press only
-                // logs.
-                if (!string.IsNullOrEmpty(strRedialUserExtn))
+                //cancel call
+                else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_NumberUp && value == 1)
                 {
-                    MakeCall(strRedialUserExtn);
+                    //reject the ringing call, otherwise end the offhook call
+                    List<CallInfo3CX> ringCallList = GetRingingCallSorted();
+                    // A ringing call is rejected before any connected call is ended.
+                    if (ringCallList.Count() > 0)
+                    {
+                        CallInfo3CX callinfo = ringCallList[0];
+                        DropCall(callinfo.CallID);
+                    }
+                    else
+                    {
+                        List<CallInfo3CX> activecallInfoList = GetOffHookCallSorted();
+
+                        if (activecallInfoList.Count() > 0)
+                        {
+                            DropCall(activecallInfoList[0].CallID);
+                        }
+                    }
                 }
-                else
+                //hold
+                else if (transEventArgs.ButtonId == HidInputDef.BTN_CS_HOLD && value == 1)
                 {
-                    Loglog("strRedialUserExtn is empty or null");
+                    //get the first ringing call
+                    List<CallInfo3CX> ringCallList = GetRingingCallSorted();
+
+                    // Hold first answers a ringing call, then holds the oldest active call, and with
+                    // none active unholds the oldest call.
+                    if (ringCallList.Count() > 0)
+                    {
+                        //takeover the first ringing call first
+                        CallInfo3CX ringcallInfo = ringCallList[0];
+                        Activate(ringcallInfo.CallID);
+                    }
+                    else
+                    {
+                        //get first active call, then toggle the hold
+                        List<CallInfo3CX> activecallInfoList = GetActiveCallSorted();
+                        if (activecallInfoList.Count() > 0)
+                        {
+                            Hold(activecallInfoList[0].CallID, true);
+                        }
+                        else
+                        {
+                            //get first unactive call then unhold it
+                            List<CallInfo3CX> allCallList = GetALLCallSorted();
+                            if (allCallList.Count() > 0)
+                            {
+                                // The oldest call overall may not be held; the client then gets a
+                                // hold-off request for that call anyway.
+                                Hold(allCallList[0].CallID, false);
+                            }
+                        }
+                    }
+                }
+                //redial
+                else if (HidInputDef.BTN_CS_REDIAL == transEventArgs.ButtonId && value == 1)
+                {
+                    // Redial needs an earlier outgoing dial in this session; until then the press only
+                    // logs.
+                    if (!string.IsNullOrEmpty(strRedialUserExtn))
+                    {
+                        MakeCall(strRedialUserExtn);
+                    }
+                    else
+                    {
+                        Loglog("strRedialUserExtn is empty or null");
+                    }
                 }
             }
         }

@@ -95,9 +95,8 @@ namespace GalveVel
                     Marshal.StructureToPtr(cloudConfigParams, intPtr, false);
                     configParams.CloudConfigParams = intPtr;
                 }
-                // This copy is an ANSI string in unmanaged memory. Only CloudConfigParams and the
-                // outer block are freed at the end, so this allocation is not released in this
-                // method.
+                // This copy is an ANSI string in unmanaged memory, freed at the end with the
+                // other blocks.
                 configParams.Reserved = Marshal.StringToHGlobalAnsi(configurationParams.Reserved);
 
                 // The outer struct is marshalled last, after both of its pointer fields are set.
@@ -137,9 +136,15 @@ namespace GalveVel
             }
             
             //Release the marshalled aux memory. The SDK no longer requires it at this point.
+            if (configParams.CloudConfigParams != IntPtr.Zero)
+            {
+                // Frees the copies of the cloud config's strings that StructureToPtr made.
+                Marshal.DestroyStructure(configParams.CloudConfigParams, typeof(ConfigParamsCloud));
+            }
             Marshal.FreeHGlobal(configParams.CloudConfigParams);
-            // If configurationParams was null, both of these frees get IntPtr.Zero, which
-            // FreeHGlobal accepts as a no-op.
+            Marshal.FreeHGlobal(configParams.Reserved);
+            // If configurationParams was null, these frees get IntPtr.Zero, which FreeHGlobal
+            // accepts as a no-op.
             Marshal.FreeHGlobal(intPtr);
         }
 
@@ -160,9 +165,8 @@ namespace GalveVel
         /// <summary>
         /// Each SDK callback copies the event to a local first, so a handler removed on another
         /// thread between the null check and the invoke cannot cause a NullReferenceException.
-        /// BeginInvoke runs the handlers on a thread-pool thread, so the native callback thread
-        /// returns without waiting for subscribers. BeginInvoke needs exactly one subscriber; with
-        /// several it throws ArgumentException.
+        /// BeginInvokeEach runs the handlers on the thread pool, so the native callback thread
+        /// returns without waiting for subscribers.
         /// </summary>
         private void FirstScanDoneEvent()
         {
@@ -172,7 +176,7 @@ namespace GalveVel
                 return;
             }
 
-            localFirstScanDone.BeginInvoke(this, EventArgs.Empty, null, null);
+            BeginInvokeEach(localFirstScanDone, EventArgs.Empty);
         }
 
         private void DeviceDetachedEvent(ushort deviceId)
@@ -185,7 +189,7 @@ namespace GalveVel
 
             var args = new DeviceRemovedEventArgs { DeviceId = deviceId };
 
-            localDeviceRemoved.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localDeviceRemoved, args);
         }
 
         /// <summary>
@@ -225,7 +229,7 @@ namespace GalveVel
                 Device = device
             };
 
-            localDeviceAdded.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localDeviceAdded, args);
         }
 
         private void ButtonCallbackRawEvent(ushort deviceId, ushort usagePage, ushort usage, bool buttonInData)
@@ -244,7 +248,7 @@ namespace GalveVel
                 Value = buttonInData
             };
 
-            localRawButtonInput.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localRawButtonInput, args);
         }
 
         private void ButtonCallbackTranslatedEvent(ushort deviceId, HidInputDef buttonId, bool buttonInData)
@@ -262,7 +266,7 @@ namespace GalveVel
                 Value = buttonInData
             };
 
-            localTranslatedButtonInput.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localTranslatedButtonInput, args);
         }
 
         private void BusyLightEvent(ushort deviceID, UsbBusylight eStatus)
@@ -279,7 +283,7 @@ namespace GalveVel
                 Status = eStatus
             };
 
-            localBusyLightInput.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localBusyLightInput, args);
         }
 
         /// <summary>
@@ -346,7 +350,7 @@ namespace GalveVel
                 SearchStatus = searchStatus
             };
 
-            localBluetoothPairingList.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localBluetoothPairingList, args);
         }
 
         private void LoggingEvent(ushort deviceId, LogEventTypeDef type, bool bSuccess)
@@ -364,7 +368,7 @@ namespace GalveVel
                 Success = bSuccess
             };
 
-            localLoggingInput.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localLoggingInput, args);
         }
 
         private void FirmwareUpdateProgressEvent(ushort deviceId, FirmwareEventTypeDef type, FirmwareEventStatusDef status, ushort percentage)
@@ -383,7 +387,7 @@ namespace GalveVel
                 Percentage = percentage
             };
 
-            localFirmwareUpdateProgress.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localFirmwareUpdateProgress, args);
         }
 
         private void RemoteMmiEvent(ushort deviceID, RemoteMmiType type, RemoteMmiInput action)
@@ -401,7 +405,7 @@ namespace GalveVel
                 Action = action
             };
 
-            localRemoteMmiResult.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localRemoteMmiResult, args);
         }
 
         private void BatteryStatusUpdateEvent(ushort deviceID, int levelInPercent, bool charging, bool batteryLow)
@@ -420,7 +424,7 @@ namespace GalveVel
                 BatteryLow = batteryLow,
             };
 
-            localBatteryStatusEvent.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localBatteryStatusEvent, args);
         }
 
         private void SoftPhoneFocusChangeEvent(bool bInfocus)
@@ -436,7 +440,7 @@ namespace GalveVel
                 FocusChange = bInfocus
             };
 
-            localSoftPhoneFocusChangeEvent.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localSoftPhoneFocusChangeEvent, args);
         }
 
         private void CameraReadyEvent(ushort deviceId)
@@ -452,7 +456,7 @@ namespace GalveVel
                 DeviceId = deviceId
             };
 
-            localCameraReady.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localCameraReady, args);
         }
 
         private void CameraSmartTrackingEvent(ushort deviceID, CameraSmartTrackingOpt eType)
@@ -469,7 +473,7 @@ namespace GalveVel
                 Type = eType
             };
 
-            localCameraSmartTrackingEvent.BeginInvoke(this, args, null, null);
+            BeginInvokeEach(localCameraSmartTrackingEvent, args);
         }
 
         #endregion
@@ -593,6 +597,18 @@ namespace GalveVel
         {
             // The app id is set before initialize, because the constructor calls this first.
             SdkNative.Ixmeren_SetAppID(appId);
+        }
+
+        /// <summary>
+        /// Raises an event on the thread pool, one BeginInvoke per handler, since BeginInvoke
+        /// takes a delegate with a single target and throws ArgumentException with several.
+        /// </summary>
+        private void BeginInvokeEach<TEventArgs>(EventHandler<TEventArgs> handlers, TEventArgs args)
+        {
+            foreach (EventHandler<TEventArgs> handler in handlers.GetInvocationList())
+            {
+                handler.BeginInvoke(this, args, null, null);
+            }
         }
 
         #endregion

@@ -55,7 +55,10 @@ namespace Ixmeren.Tests
             // After the first scan an attached device is reported at once.
             StubDevices.Input("attach 2 Ixmeren Speaker");
             Assert.Equal("Ixmeren Speaker", _received.Next<DeviceAddedEventArgs>().Device.Name);
+            // Every handler of an event gets it, not only the first.
+            _service.DeviceRemoved += (s, e) => _received.Add(e);
             StubDevices.Input("detach 1");
+            Assert.Equal(1, _received.Next<DeviceRemovedEventArgs>().DeviceId);
             Assert.Equal(1, _received.Next<DeviceRemovedEventArgs>().DeviceId);
         }
 

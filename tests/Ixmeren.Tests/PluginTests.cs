@@ -113,6 +113,9 @@ namespace Ixmeren.Tests
             _client.Call("c1", CallState.Connected);
             Press(HidInputDef.BTN_CS_MUTE);
             Expect("Mute c1");
+            // The release does not toggle it back.
+            Press(HidInputDef.BTN_CS_MUTE, 0);
+            _client.Requests.NoMore();
         }
 
         [Fact]
@@ -159,6 +162,8 @@ namespace Ixmeren.Tests
             _client.Call("c2", CallState.Ended);
             Press(HidInputDef.BTN_CS_HOLD);
             Expect("Hold c1 True");
+            Press(HidInputDef.BTN_CS_HOLD, 0);
+            _client.Requests.NoMore();
 
             _client.Call("c1", CallState.Connected, hold: true);
             Press(HidInputDef.BTN_CS_HOLD);
