@@ -152,7 +152,7 @@ namespace GalveVel
         #region shutdown
 
         /// <summary>
-        ////DeInitialize the SDK. Shutdown all processes, comms and release any resources that were used
+        /// DeInitialize the SDK. Shutdown all processes, comms and release any resources that were used
         /// </summary>
         public void Uninitialize()
         {

@@ -201,13 +201,13 @@ namespace Ixmeren3CXPlugin
         /// With bForce every device gets the current mute state; otherwise only on change, and
         /// never when there is no active call, so the lamp keeps its state between calls.
         /// </summary>
-        private void UpdateMuteToDev(List<IDevice> ylDevList, bool bForce, bool bOldMute)
+        private void UpdateMuteToDev(List<IDevice> devList, bool bForce, bool bOldMute)
         {
             var activeCall = GetActiveCall();
             bool bActiveCall = activeCall != null;
             bool bMute = bActiveCall ? activeCall.IsMuted : false;
             Loglog(string.Format("UpdateMuteStatus {0} {1} {2} {3}",bForce,bOldMute, bMute, bActiveCall));
-            foreach (var dev in ylDevList)
+            foreach (var dev in devList)
             {
                 if (bForce)
                 {
@@ -224,13 +224,13 @@ namespace Ixmeren3CXPlugin
         /// The old flags matter only when bForce is false; then each lamp is sent just when its
         /// aggregate state flipped.
         /// </summary>
-        private void UpdateStatusToDev(List<IDevice> ylDevList, bool bForce, bool bOldOfhook, bool bOldHold, bool bOldRing)
+        private void UpdateStatusToDev(List<IDevice> devList, bool bForce, bool bOldOfhook, bool bOldHold, bool bOldRing)
         {
             bool bRinging = IsRinging();
             bool bHasOffHook = IsHasOffHook();
             bool bHasHold = IsHasHold();
             Loglog(string.Format("UpdateStatusToDev bOldOfhook {0} bOldHold {1} bOldRing {2} bRinging {3} bHasOffHook {4} bHasHold {5} bForce{6}", bOldOfhook, bOldHold, bOldRing, bRinging, bHasOffHook, bHasHold, bForce));
-            foreach (var dev in ylDevList)
+            foreach (var dev in devList)
             {
                 if (bForce)
                 {
@@ -441,7 +441,7 @@ namespace Ixmeren3CXPlugin
                         //show the call list when idle
                         else if (mapCallInfo.Count() == 0)
                         {
-                            Show(Views.CallRecentList, 0);
+                            Show(Views.CallRecentList, ShowOptions.Default);
                         }
                     }
                     else if (value == 0)
